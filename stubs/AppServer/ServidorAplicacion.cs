@@ -109,7 +109,7 @@ namespace AppServer
 
         public int ProgramLogin(object[] pDataIN, out object[] pDataOUT, out string pStError)
         {
-            Registrar("ProgramLogin", pDataIN);
+            Registrar("ProgramLogin", (object)pDataIN);
             pDataOUT = pDataIN;
             if (string.IsNullOrEmpty(Convert.ToString(pDataIN[0])))
             {
@@ -123,7 +123,7 @@ namespace AppServer
 
         public int Generic(object[] pDataIN, out object[] pDataOUT)
         {
-            Registrar("Generic", pDataIN);
+            Registrar("Generic", (object)pDataIN);
             pDataOUT = pDataIN;
             return pDataIN.Length;
         }
@@ -149,18 +149,18 @@ namespace AppServer
 
         public int GenerarRMT(object[] pDataIN)
         {
-            Registrar("GenerarRMT", pDataIN);
+            Registrar("GenerarRMT", (object)pDataIN);
             return pDataIN.Length;
         }
 
         public void AsignaEmpresa(object[] pDataIN)
         {
-            Registrar("AsignaEmpresa", pDataIN);
+            Registrar("AsignaEmpresa", (object)pDataIN);
         }
 
         public int EjecutarSQL(object[] pDataIN, out object[] pDataOUT, out string pStError)
         {
-            Registrar("EjecutarSQL", pDataIN);
+            Registrar("EjecutarSQL", (object)pDataIN);
             pDataOUT = pDataIN;
             pStError = "";
             return 0;
