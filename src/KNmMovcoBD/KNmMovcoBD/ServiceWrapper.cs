@@ -6,14 +6,14 @@ using System.ServiceModel.Description;
 
 namespace KactusDiscovery
 {
-    // Canal WCF al servidor de aplicaciones: valueA es el host y valueB el puerto TCP.
+    // Canal WCF (net.tcp) al servidor de aplicaciones en servidor:puerto.
     public class ServiceWrapper<T>
     {
         public T Channel { get; private set; }
 
-        public ServiceWrapper(string valueA, string valueB)
+        public ServiceWrapper(string servidor, string puerto)
         {
-            var factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None), "net.tcp://" + valueA + ":" + valueB + "/");
+            var factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None), "net.tcp://" + servidor + ":" + puerto + "/");
             TiposConocidos.Agregar(factory.Endpoint.Contract);
             Channel = factory.CreateChannel();
         }
