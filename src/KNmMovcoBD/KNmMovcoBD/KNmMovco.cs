@@ -106,7 +106,7 @@ namespace KNmMovcoBD
             {
                 object value;
 
-                value = (object)com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref ArrParams, ref OwnerData);
+                value = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref ArrParams, ref OwnerData);
                 Params = "";
                 return value;
 
@@ -123,7 +123,7 @@ namespace KNmMovcoBD
                 InicializaServer();
                 object value;
 
-                value = (object)com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref ArrParams, ref OwnerData);
+                value = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref ArrParams, ref OwnerData);
                 Params = "";
                 return value;
             }
@@ -132,7 +132,7 @@ namespace KNmMovcoBD
                 InicializaServer();
                 object value;
 
-                value = (object)com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref ArrParams, ref OwnerData);
+                value = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref ArrParams, ref OwnerData);
                 Params = "";
                 return value;
             }
@@ -155,7 +155,7 @@ namespace KNmMovcoBD
             try
             {
 
-                return (object)com.AS_DataRequest(ProviderName, ArrData);
+                return com.AS_DataRequest(ProviderName, ArrData);
             }
             catch (System.ServiceModel.FaultException fex)
             {
@@ -165,7 +165,7 @@ namespace KNmMovcoBD
             {
                 InicializaServer();
 
-                return (object)com.AS_DataRequest(ProviderName, ArrData);
+                return com.AS_DataRequest(ProviderName, ArrData);
 
 
 
@@ -184,7 +184,7 @@ namespace KNmMovcoBD
         {
             try
             {
-                return (object)com.AS_GetProviderNames();
+                return com.AS_GetProviderNames();
             }
             catch (System.ServiceModel.FaultException fex)
             {
@@ -193,7 +193,7 @@ namespace KNmMovcoBD
             catch (System.ServiceModel.CommunicationException e)
             {
                 InicializaServer();
-                return (object)com.AS_GetProviderNames();
+                return com.AS_GetProviderNames();
 
             }
             catch (System.TimeoutException e)
@@ -210,7 +210,7 @@ namespace KNmMovcoBD
         {
             try
             {
-                return (object)com.AS_GetParams(ProviderName, ref OwnerData);
+                return com.AS_GetParams(ProviderName, ref OwnerData);
             }
             catch (System.ServiceModel.FaultException fex)
             {
@@ -220,7 +220,7 @@ namespace KNmMovcoBD
             {
                 InicializaServer();
 
-                return (object)com.AS_GetParams(ProviderName, ref OwnerData);
+                return com.AS_GetParams(ProviderName, ref OwnerData);
 
             }
             catch (System.TimeoutException e)
@@ -237,7 +237,7 @@ namespace KNmMovcoBD
         {
             try
             {
-                return (object)com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
+                return com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
             }
             catch (System.ServiceModel.FaultException fex)
             {
@@ -246,7 +246,7 @@ namespace KNmMovcoBD
             catch (System.ServiceModel.CommunicationException e)
             {
                 InicializaServer();
-                return (object)com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
+                return com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
 
             }
             catch (System.TimeoutException e)
@@ -469,8 +469,7 @@ namespace KNmMovcoBD
             {
                 object[] objetos = (object[])pDataIN;
 
-                int resultado = com.GenerarRMT(objetos);
-                return resultado;
+                return com.GenerarRMT(objetos);
 
             }
             catch (System.ServiceModel.FaultException fex)
